@@ -40,6 +40,14 @@ namespace ToDo
                     }
                 }
             }
+            // Under Mono every program runs as the runtime's process, so another instance is the
+            // one whose command line names this same exe file.
+            foreach(Process process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(currentProcess.MainModule.FileName))) {
+                string sCmdLine = "/proc/" + process.Id + "/cmdline";
+                if(process.Id != currentProcess.Id && File.Exists(sCmdLine) && Array.Exists(File.ReadAllText(sCmdLine).Split('\0'), s => Path.GetFileName(s) == currentProcess.MainModule.ModuleName)) {
+                    return process;
+                }
+            }
             // No other instance was found, return null.
             return null;
         }
@@ -250,6 +258,7 @@ namespace ToDo
 		    notifyIconSystemTray.Dispose();
                     notifyIconSystemTray = null;
                     components.Dispose();
+                    components = null;
                 }
             }
             base.Dispose( disposing );
@@ -279,7 +288,7 @@ namespace ToDo
 
         private void FormMain_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // The form only really closes during log-off or shutdown. Any other close is
+            // The form only really closes on Exit, log-off or shutdown. Any other close is
             // cancelled, and the form is minimized, which FormMain_Resize turns into hiding to the
             // tray.
             if( _endSessionPending )
@@ -1459,7 +1468,7 @@ namespace ToDo
                 AutoSaveXML();
             }
 
-            // During log-off or shutdown the form is already closing, so the tray icon and form
+            // On Exit, log-off or shutdown the form is already closing, so the tray icon and form
             // are left for that close to handle.
             if( !_endSessionPending ) {
                 notifyIconSystemTray.Visible = false;
@@ -1471,6 +1480,8 @@ namespace ToDo
         }
 
         private void TerminateApplication() {
+            // Exit is a real close, which FormMain_Closing must let through.
+            _endSessionPending = true;
             ShutdownApplication();
             Application.Exit();
         }
