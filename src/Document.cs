@@ -20,10 +20,9 @@ public class Document
 	{
 		get
 		{
-			// True only when both filters differ from their defaults, so setting just one filter
-			// leaves Root on the unfiltered tree.
+			// True when either filter differs from its default, so one filter alone filters Root.
 			return _eFilterCompleted != eFilterCompleted.All
-				&& _eFilterPriority != Task.ePriority.Last;
+				|| _eFilterPriority != Task.ePriority.Last;
 		}
 	}
 
@@ -670,8 +669,46 @@ public class Document
 		m_sFilename		= m_sFilename.Replace( ".todo.autosave", ".todo" );
 	}
 
+	/// <summary>
+	/// Build the filter tree: a copy of the root holding the tasks that match both filters and
+	/// the tasks on the path to each match. The copies share each task's BaseTask.
+	/// </summary>
 	private void ApplyFilter()
 	{
+		m_taskFilterRootNode = Filtered ? FilterTask( m_taskRootNode ) : null;
+	}
+
+	private TaskNode FilterTask( TaskNode task )
+	{
+		TaskNode	copy		= new TaskNode( task.Text );
+
+		copy.SetTask( task.BaseTask );
+
+		foreach( TaskNode cur in task.Nodes )
+		{
+			TaskNode	sub			= FilterTask( cur );
+
+			if( sub.Nodes.Count > 0 || IsFilterMatch( cur ) )
+				copy.Nodes.Add( sub );
+		}
+
+		return copy;
+	}
+
+	/// <summary>
+	/// Last as the priority filter means any priority; Open means not complete, Closed complete.
+	/// </summary>
+	private bool IsFilterMatch( TaskNode task )
+	{
+		if( _eFilterPriority != Task.ePriority.Last && task.Priority != _eFilterPriority )
+			return false;
+
+		if( _eFilterCompleted == eFilterCompleted.Open )
+			return !task.Complete;
+		if( _eFilterCompleted == eFilterCompleted.Closed )
+			return task.Complete;
+
+		return true;
 	}
 
 	private void ClearModified( TaskNode task )

@@ -62,6 +62,17 @@ namespace ToDo
             base.WndProc(ref m);
         }
 
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData) {
+            // Mono's TreeView moves the selection on Up and Down before it raises KeyDown, so
+            // Ctrl+Up and Ctrl+Down are handed to the tree's KeyDown handler before the tree sees
+            // them.
+            if( tvTaskExplorer.Focused && (keyData == (Keys.Control | Keys.Up) || keyData == (Keys.Control | Keys.Down)) ) {
+                tvTaskExplorer_KeyDown(tvTaskExplorer, new KeyEventArgs(keyData));
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
         private Session     _session;
 
         private TaskNode    _currentTaskNode;
@@ -1394,7 +1405,7 @@ namespace ToDo
 
         private void MoveTaskNodeDownTree() {
             if( _currentTaskNode != null && _currentTaskNode.Parent != null ) {
-                if( _currentTaskNode.Index < _currentTaskNode.Parent.GetNodeCount(false) ) {
+                if( _currentTaskNode.Index < _currentTaskNode.Parent.GetNodeCount(false) - 1 ) {
                     TaskNode pasteTask = CopyTask(_currentTaskNode);
                     // insert the new task in our parent's care
                     _currentTaskNode.Parent.Nodes.Insert(_currentTaskNode.Index + 2, pasteTask);
@@ -1926,10 +1937,10 @@ namespace ToDo
                 Font tmp        = new System.Drawing.Font("Arial", 10.0f);
                 // Tasks per page is the printable height divided by the line height. For example,
                 // 1100 - 100 - 100 = 900 divided by about 16 gives 56 per page. Then 56 tasks
-                // gives 1 + 56/56 = 2 pages.
+                // give 1 page, and 57 give 2.
                 float fHeight   = _pageSettings.Bounds.Height - _pageSettings.Margins.Top - _pageSettings.Margins.Bottom;
                 _nTasksPerPage  = (int)(fHeight / tmp.Height );
-                _nPages         = 1 + _nTasksToPrint / _nTasksPerPage;
+                _nPages         = (_nTasksToPrint + _nTasksPerPage - 1) / _nTasksPerPage;
 
                 printDocument1.Print();
             }
@@ -1967,13 +1978,13 @@ namespace ToDo
                     fy += font.Height;
                     _nTasksThisPage++;
                 }
+                _nTaskIndex++;
                 if(task.IsExpanded) {
                     foreach(TaskNode subNode in task.Nodes) {
                         // Each level of subtask is indented by one line height.
                         fy = printDocument_PrintTask(gfx, subNode, fx + font.Height, fy);
                     }
                 }
-                _nTaskIndex++;
             }
             return fy;
         }
@@ -2005,10 +2016,10 @@ namespace ToDo
             printDocument_PrintTask(e.Graphics, Session.Document.Root, fx, fy);
             e.Graphics.DrawLine(new Pen(Brushes.Gray, 1.0f), e.MarginBounds.Left, e.MarginBounds.Bottom, e.MarginBounds.Right, e.MarginBounds.Bottom);
 
-            // When not all tasks were reached, the point reached is remembered and another page is
-            // requested.
+            // When not all tasks were reached, the last task reached is remembered and another
+            // page is requested.
             if( _nTaskIndex < _nTasksToPrint ) {
-                _nLastTaskIndex = _nTaskIndex;
+                _nLastTaskIndex = _nTaskIndex - 1;
                 e.HasMorePages  = true;
             }
         }
@@ -2030,7 +2041,7 @@ namespace ToDo
             Font tmp        = new System.Drawing.Font("Arial", 10.0f);
             float fHeight   = _pageSettings.Bounds.Height - _pageSettings.Margins.Top - _pageSettings.Margins.Bottom;
             _nTasksPerPage  = (int)(fHeight / tmp.Height );
-            _nPages         = 1 + _nTasksToPrint / _nTasksPerPage;
+            _nPages         = (_nTasksToPrint + _nTasksPerPage - 1) / _nTasksPerPage;
             printPreviewDialog1.Document = printDocument1;
             printPreviewDialog1.ShowDialog();
         }
