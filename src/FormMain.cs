@@ -66,7 +66,7 @@ namespace ToDo
             // Mono's TreeView moves the selection on Up and Down before it raises KeyDown, so
             // Ctrl+Up and Ctrl+Down are handed to the tree's KeyDown handler before the tree sees
             // them.
-            if( tvTaskExplorer.Focused && (keyData == (Keys.Control | Keys.Up) || keyData == (Keys.Control | Keys.Down)) ) {
+            if( keyData == (Keys.Control | Keys.Up) || keyData == (Keys.Control | Keys.Down) ) {
                 tvTaskExplorer_KeyDown(tvTaskExplorer, new KeyEventArgs(keyData));
                 return true;
             }

@@ -4,6 +4,7 @@
 // reached as the program joins it, and answers to the modal dialogs it opens.
 
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -141,6 +142,34 @@ namespace ToDo.Tests
 			Call( "tvTaskExplorer_AfterLabelEdit", Tree, new NodeLabelEditEventArgs( node, sName ) );
 			node.Priority = priority;
 			return node;
+		}
+
+		/// <summary>
+		/// Drives the X pointer and keys with xdotool, as a user would, while the form runs.
+		/// </summary>
+		public void Xdo( string sArgs )
+		{
+			Process xdo = Process.Start( new ProcessStartInfo( "xdotool", sArgs ) { UseShellExecute = false } );
+			while( !xdo.HasExited )
+				Pump( 10 );
+			Pump( 300 );
+		}
+
+		/// <summary>Where a task stands on the screen, as "x y".</summary>
+		public string At( TreeNode node, int nDown = 0 )
+		{
+			System.Drawing.Point p = Tree.PointToScreen( new System.Drawing.Point( node.Bounds.X + 4, node.Bounds.Y + node.Bounds.Height / 2 + nDown ) );
+			return p.X + " " + p.Y;
+		}
+
+		public static void Pump( int nMilliseconds )
+		{
+			DateTime end = DateTime.Now.AddMilliseconds( nMilliseconds );
+			do
+			{
+				Application.DoEvents();
+				Thread.Sleep( 5 );
+			} while( DateTime.Now < end );
 		}
 
 		/// <summary>
