@@ -60,13 +60,41 @@ namespace ToDo.Tests
 		/// </summary>
 		protected static void WithMain( Action<MainForm> body )
 		{
+			OnUiThread( () =>
+			{
+				using( MainForm main = new MainForm() )
+					body( main );
+			} );
+		}
+
+		/// <summary>
+		/// Starts the program at Main with the arguments; the step runs inside its message loop
+		/// and must end the program.
+		/// </summary>
+		protected static void StartProgram( string[] args, Action<MainForm> step )
+		{
+			OnUiThread( () =>
+			{
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = 200;
+				timer.Tick += delegate
+				{
+					timer.Stop();
+					step( new MainForm( Application.OpenForms.OfType<FormMain>().Single() ) );
+				};
+				timer.Start();
+				typeof( FormMain ).GetMethod( "Main", BindingFlags.NonPublic | BindingFlags.Static ).Invoke( null, new object[] { args } );
+			} );
+		}
+
+		protected static void OnUiThread( Action body )
+		{
 			Exception error = null;
 			Thread thread = new Thread( () =>
 			{
 				try
 				{
-					using( MainForm main = new MainForm() )
-						body( main );
+					body();
 				}
 				catch( Exception e )
 				{
@@ -93,6 +121,11 @@ namespace ToDo.Tests
 			Form = new FormMain();
 			Form.Show();
 			Application.DoEvents();
+		}
+
+		public MainForm( FormMain form )
+		{
+			Form = form;
 		}
 
 		public T Get<T>( string sField )

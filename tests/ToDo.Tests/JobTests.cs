@@ -6,6 +6,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,6 +40,34 @@ namespace ToDo.Tests
 			Assert.Equal( 378, Key( @"FormTaskDetails\WindowSize" ).GetValue( "Height" ) );
 			for( int i = 0; i < Session.RecentFileListLength; i++ )
 				Assert.Equal( "", Key( "RecentFileList" ).GetValue( "RecentFile" + i ) );
+		}
+
+		[Fact]
+		public void Job01_StartOpensTheFileGivenElseTheLastOneWhenSet()
+		{
+			string sGiven = Path.Combine( Folder, "given.todo" ), sLast = Path.Combine( Folder, "last.todo" );
+			WithMain( m =>
+			{
+				m.Form.SaveAsXML( sGiven );
+				m.Form.SaveAsXML( sLast );
+			} );
+			Func<string[], string> start = args =>
+			{
+				string sOpened = null;
+				StartProgram( args, m =>
+				{
+					sOpened = m.Doc.Filename;
+					m.Get<MenuItem>( "menuFileExit" ).PerformClick();
+				} );
+				return sOpened;
+			};
+			Assert.Equal( sGiven, start( new[] { sGiven } ) );
+			Session.AddRecentFile( sLast );
+			Session.AutoSaveOnShutdown = false;
+			Assert.Equal( "", start( new string[0] ) );
+			Session.StartupLoadLast = true;
+			Session.SetOptions();
+			Assert.Equal( sLast, start( new string[0] ) );
 		}
 
 		[Fact]
@@ -436,7 +465,7 @@ namespace ToDo.Tests
 				Assert.Equal( 300000, m.Get<System.Timers.Timer>( "timerAutoSave" ).Interval );
 				Session.SetOptions();
 			} );
-			typeof( Session ).GetField( "_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );
+			typeof( Session ).GetField( "_instance", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
 			Assert.NotNull( Session.Instance );
 			Assert.False( Session.AutoSaveExtension );
 			Assert.Equal( 5, Session.AutoSavePeriod );
@@ -523,17 +552,18 @@ namespace ToDo.Tests
 		public void Job23_ExitSavesPlacesOptionsAndAutoSaves()
 		{
 			string sFile = Path.Combine( Folder, "exit.todo" );
-			WithMain( m =>
+			WithMain( m => m.Form.SaveAsXML( sFile ) );
+			FormMain form = null;
+			StartProgram( new[] { sFile }, m =>
 			{
-				m.Form.SaveAsXML( sFile );
-				m.Form.OpenXML( sFile );
+				form = m.Form;
 				m.Add( "Last words" );
 				m.Form.Location = new Point( 40, 30 );
 				m.Form.Size = new Size( 300, 500 );
 				Session.AutoSavePeriod = 7;
-				m.Click( "menuFileExit" );
-				Assert.True( m.Form.IsDisposed );
+				m.Get<MenuItem>( "menuFileExit" ).PerformClick();
 			} );
+			Assert.True( form.IsDisposed );
 			Assert.Equal( 40, Key( @"FormMain\WindowPosition" ).GetValue( "X" ) );
 			Assert.Equal( 30, Key( @"FormMain\WindowPosition" ).GetValue( "Y" ) );
 			Assert.Equal( 300, Key( @"FormMain\WindowSize" ).GetValue( "Width" ) );
