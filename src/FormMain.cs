@@ -1409,6 +1409,7 @@ namespace ToDo
                     TaskNode pasteTask = CopyTask(_currentTaskNode);
                     // insert the new task in our parent's care
                     _currentTaskNode.Parent.Nodes.Insert(_currentTaskNode.Index + 2, pasteTask);
+                    pasteTask.UpdateTaskNode(true);
                     // DeleteTask removes _currentTaskNode, which is still the original here, not
                     // the copy.
                     DeleteTask(true);
@@ -1424,6 +1425,7 @@ namespace ToDo
                     TaskNode pasteTask = CopyTask(_currentTaskNode);
                     // insert the new task in our parent's care
                     _currentTaskNode.Parent.Nodes.Insert(_currentTaskNode.Index - 1, pasteTask);
+                    pasteTask.UpdateTaskNode(true);
                     DeleteTask(true);
                     MakeTaskCurrent(pasteTask);
                     tvTaskExplorer.SelectedNode = _currentTaskNode;
@@ -1992,6 +1994,10 @@ namespace ToDo
         private void printDocument1_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e) {
             float fx        = e.MarginBounds.Left;
             float fy        = e.MarginBounds.Top;
+            // Mono's printer pages measure in points, but the margins in hundredths of an inch.
+            if( Type.GetType("Mono.Runtime") != null && !printDocument1.PrintController.IsPreview ) {
+                e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+            }
             _nPageNumber++;
             _nTasksThisPage = 0;
             _nTaskIndex     = 0;
@@ -2042,8 +2048,11 @@ namespace ToDo
             float fHeight   = _pageSettings.Bounds.Height - _pageSettings.Margins.Top - _pageSettings.Margins.Bottom;
             _nTasksPerPage  = (int)(fHeight / tmp.Height );
             _nPages         = (_nTasksToPrint + _nTasksPerPage - 1) / _nTasksPerPage;
+            System.Drawing.Printing.PrintController printController = printDocument1.PrintController;
             printPreviewDialog1.Document = printDocument1;
             printPreviewDialog1.ShowDialog();
+            // Mono's preview leaves its own controller on the document, which Print would use.
+            printDocument1.PrintController = printController;
         }
 
         private void menuFilePageSetup_Click(object sender, System.EventArgs e) {

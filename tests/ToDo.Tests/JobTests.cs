@@ -160,7 +160,7 @@ namespace ToDo.Tests
 				foreach( string s in new[] { "A", "B", "C" } )
 				{
 					m.Select( m.Doc.Root );
-					m.Add( s );
+					m.Add( s, Task.ePriority.High );
 				}
 				// The keys reach the tree through the form's command keys, as Mono routes them.
 				Func<Keys, object> press = k => m.Call( "ProcessCmdKey", new Message(), Keys.Control | k );
@@ -168,6 +168,7 @@ namespace ToDo.Tests
 				press( Keys.Down );
 				Assert.Equal( "B,A,C", Names( m.Doc.Root ) );
 				Assert.Equal( "A", m.Current.Name );
+				Assert.Equal( Color.Red, m.Current.ForeColor );
 				press( Keys.Down );
 				Assert.Equal( "B,C,A", Names( m.Doc.Root ) );
 				press( Keys.Down );

@@ -87,8 +87,8 @@ namespace ToDo.Tests
 			Assert.Equal( 2, a.SubTaskCount );
 			Assert.Equal( 1, a.NumberCompleted );
 			Assert.Equal( 0, b.SubTaskCount );
-			Assert.Equal( FontStyle( a ), System.Drawing.FontStyle.Italic | System.Drawing.FontStyle.Underline );
-			Assert.Equal( FontStyle( b ), System.Drawing.FontStyle.Regular );
+			Assert.Equal( System.Drawing.FontStyle.Italic | System.Drawing.FontStyle.Underline, FontStyle( a ) );
+			Assert.Equal( System.Drawing.FontStyle.Regular, FontStyle( b ) );
 		}
 
 		private static System.Drawing.FontStyle FontStyle( TaskNode node )
