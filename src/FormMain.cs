@@ -227,6 +227,10 @@ namespace ToDo
             _formTaskDetails.Closing += new CancelEventHandler(_formTaskDetails_Closing);
             _formTaskDetails.Hide();
 
+            // Mono scales the form for its own font when it loads, which would widen the size
+            // read back from the registry at every start.
+            this.AutoScale = false;
+
             // defaults
             if( Session.NewKeys ) {
                 // With no saved settings, the window goes in the bottom-right corner of the

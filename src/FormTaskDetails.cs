@@ -275,7 +275,6 @@ public class FormTaskDetails : Form
 		// 
 		// FormTaskDetails
 		// 
-		this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 		this.ClientSize = new System.Drawing.Size(328, 344);
 		this.Controls.Add(this.textBoxNotes);
 		this.Controls.Add(this.label5);
