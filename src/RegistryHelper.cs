@@ -2,7 +2,6 @@
 //
 // Keys of the program's own part of the registry.
 
-using System;
 using Microsoft.Win32;
 
 namespace ToDo
