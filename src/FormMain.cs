@@ -1781,8 +1781,7 @@ namespace ToDo
                 return true;
             }
             else {
-                // On a failed load, Session.Document is cleared to null.
-                Session.Document = null;
+                // On a failed load, the new document made above stays.
                 statusBarPanelStatus.Text = "Load failed.";    
                 return false;
             }
@@ -2087,6 +2086,7 @@ namespace ToDo
                         // An auto-save file is opened like a normal file and then handed to
                         // RecoverAutoSave.
                         Session.Document.RecoverAutoSave();
+                        SetCurrentDocumentFilename();
                         Session.AddRecentFile(Session.Document.Filename);
                         UpdateRecentFileList();
                     }

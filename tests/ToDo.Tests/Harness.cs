@@ -52,6 +52,8 @@ namespace ToDo.Tests
 		{
 			Session.CloseConnection();
 			Registry.CurrentUser.DeleteSubKeyTree( Product, false );
+			// A failed load leaves the current directory in the file's folder.
+			Directory.SetCurrentDirectory( Path.GetTempPath() );
 			Directory.Delete( Folder, true );
 		}
 

@@ -381,6 +381,27 @@ namespace ToDo.Tests
 		}
 
 		[Fact]
+		public void Job15_AFileThatFailsToOpenLeavesANewDocumentToWorkOn()
+		{
+			string sBad = Path.Combine( Folder, "bad.todo" ), sFile = Path.Combine( Folder, "saved.todo" );
+			File.WriteAllText( sBad, "not xml at all" );
+			FormMain form = null;
+			StartProgram( new string[0], m =>
+			{
+				form = m.Form;
+				MainForm.AnswerFile( sBad );
+				m.Click( "menuFileOpen" );
+				Assert.Equal( "Load failed.", m.Get<StatusBarPanel>( "statusBarPanelStatus" ).Text );
+				m.Add( "After the failure" );
+				MainForm.AnswerFile( sFile );
+				m.Click( "menuFileSaveAs" );
+				m.Get<MenuItem>( "menuFileExit" ).PerformClick();
+			} );
+			Assert.True( form.IsDisposed );
+			Assert.Contains( "name=\"After the failure\"", File.ReadAllText( sFile ) );
+		}
+
+		[Fact]
 		public void Job16_RecentFilesReopenAFileAndMoveItToTheTop()
 		{
 			string sOld = Path.Combine( Folder, "old.todo" ), sNew = Path.Combine( Folder, "new.todo" );
@@ -421,6 +442,7 @@ namespace ToDo.Tests
 				m.Click( "menuFileRecover" );
 				Assert.Equal( "Unsaved", Names( m.Doc.Root ) );
 				Assert.Equal( sFile, m.Doc.Filename );
+				Assert.Equal( "ToDo : " + sFile, m.Form.Text );
 				Assert.Equal( sFile, Session.GetRecentFile( 0 ) );
 			} );
 		}
