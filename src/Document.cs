@@ -255,9 +255,11 @@ public class Document
 
 		if( m_taskRootNode != null )
 		{
+			XmlTextReader		xml			= null;
+
 			try
 			{
-				XmlTextReader		xml			=
+				xml			=
 					new XmlTextReader( sFile );
 				string				version		= "";
 
@@ -302,6 +304,8 @@ public class Document
 			}
 			catch( Exception e )
 			{
+				if( xml != null )
+					xml.Close();
 				Console.WriteLine( "Could not read file:" );
 				Console.WriteLine( e.Message );
 			}
@@ -414,8 +418,12 @@ public class Document
 		}
 		catch( OdbcException e )
 		{
+			if( reader != null )
+				reader.Close();
 			Console.WriteLine( String.Format( "{0} - {1}",
 				e.Source, e.Message ) );
+			// ReadDatabase then returns false.
+			throw;
 		}
 	}
 
@@ -459,6 +467,7 @@ public class Document
 					{
 						Console.WriteLine( String.Format( "{0} - {1}",
 							e.Source, e.Message ) );
+						throw;
 					}
 				}
 			}
@@ -492,6 +501,7 @@ public class Document
 				{
 					Console.WriteLine( String.Format( "{0} - {1}",
 						e.Source, e.Message ) );
+					throw;
 				}
 				finally
 				{
@@ -547,6 +557,7 @@ public class Document
 		{
 			Console.WriteLine( String.Format( "{0} - {1}",
 				e.Source, e.Message ) );
+			throw;
 		}
 	}
 
@@ -573,6 +584,7 @@ public class Document
 				{
 					Console.WriteLine( String.Format( "{0} - {1}",
 						e.Source, e.Message ) );
+					throw;
 				}
 
 				// Removes only links where this task is the child; child tasks are then deleted by
@@ -591,6 +603,7 @@ public class Document
 				{
 					Console.WriteLine( String.Format( "{0} - {1}",
 						e.Source, e.Message ) );
+					throw;
 				}
 
 				cmd			= null;
@@ -603,22 +616,32 @@ public class Document
 		{
 			Console.WriteLine( String.Format( "{0} - {1}",
 				e.Source, e.Message ) );
+			throw;
 		}
 	}
 
 	public bool SaveDatabase()
 	{
-		// Deletions run before writes, and the holder is then replaced so each deletion runs only
-		// once.
-		foreach( TaskNode cur in Deleted.Nodes )
-			DeleteDatabaseTask( cur );
+		try
+		{
+			// Deletions run before writes, and the holder is then replaced so each deletion runs
+			// only once. A failed query returns false at once, so a failed deletion stays in the
+			// holder and a task not written stays modified.
+			foreach( TaskNode cur in Deleted.Nodes )
+				DeleteDatabaseTask( cur );
 
-		m_taskDeleted			= new TaskNode( "Deleted" );
+			m_taskDeleted			= new TaskNode( "Deleted" );
 
-		WriteDatabaseTask( Root );
-		ClearModified();
+			WriteDatabaseTask( Root );
+			ClearModified();
 
-		return true;
+			return true;
+		}
+		catch( OdbcException )
+		{
+		}
+
+		return false;
 	}
 
 	/// <summary>

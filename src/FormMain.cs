@@ -1202,7 +1202,8 @@ namespace ToDo
         }
 
         private void DeleteTask(bool bForce) {
-            if( _currentTaskNode != null ) {
+            // The root has no parent and is never deleted.
+            if( _currentTaskNode != null && _currentTaskNode.Parent != null ) {
             
                 if( !bForce && _currentTaskNode.Nodes.Count > 0 ) {
                     DialogResult result;
@@ -1280,8 +1281,8 @@ namespace ToDo
         private void ImportFile(string sFileName) {
             string currd = System.IO.Directory.GetCurrentDirectory();
             string sNewFile = System.IO.Path.GetDirectoryName(sFileName);
-            // The current directory is changed to the file's folder. It is restored only after a
-            // successful read.
+            // The current directory is changed to the file's folder. It is restored after the read,
+            // or when the read fails.
             System.IO.Directory.SetCurrentDirectory(sNewFile);
 
             // attempt to find the main document to load
@@ -1293,11 +1294,12 @@ namespace ToDo
                     return;
             }
 
+            System.IO.StreamReader srFile = null;
             try {
                 NewToDo();
                 MakeTaskCurrent(Session.Document.Root);
 
-                System.IO.StreamReader srFile = System.IO.File.OpenText(sFilePath);
+                srFile = System.IO.File.OpenText(sFilePath);
                 string sLine = srFile.ReadLine(); // skip header
                 // Lines are imported only if the header matches exactly. Otherwise the new
                 // document stays empty.
@@ -1338,6 +1340,11 @@ namespace ToDo
                 UpdateStatusTotalTasks();
             }
             catch(Exception ex) {
+                if( srFile != null ) {
+                    srFile.Close();
+                }
+                System.IO.Directory.SetCurrentDirectory(currd);
+                statusBarPanelStatus.Text = "Import failed.";
                 System.Console.WriteLine("Could not read file:");
                 System.Console.WriteLine(ex.Message);
             }
@@ -1575,8 +1582,8 @@ namespace ToDo
                 newTask.UpdateTaskNode(true);
                 _currentTaskNode.Expand();
                 tvTaskExplorer.Update();
+                _dragTaskNode       = null;
             }
-            _dragTaskNode       = null;
         }
 
         private void tvTaskExplorer_DragEnter(object sender, System.Windows.Forms.DragEventArgs e) {
@@ -1605,13 +1612,22 @@ namespace ToDo
 
         private void tvTaskExplorer_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e) {
             // A copy is taken before the drag starts. For a move, the source is deleted
-            // immediately, and the drop adds the copy back.
+            // immediately, and the drop adds the copy back. A move that is not dropped onto a
+            // task puts the source back where it stood.
+            TreeNode parentNode = ((TaskNode)(e.Item)).Parent;
+            int nIndex = ((TaskNode)(e.Item)).Index;
             _dragTaskNode = CopyTask( (TaskNode)(e.Item) );
             if( !_bdragCopyOperation ) {
                 MakeTaskCurrent((TaskNode)(e.Item));
                 DeleteTask(true);
             }
             DoDragDrop(e.Item, DragDropEffects.Move | DragDropEffects.Copy);
+            if( _dragTaskNode != null && ((TaskNode)(e.Item)).TreeView == null ) {
+                parentNode.Nodes.Insert(nIndex, (TaskNode)(e.Item));
+                Session.Document.Deleted.Nodes.RemoveAt(Session.Document.Deleted.Nodes.Count - 1);
+                UpdateStatusTotalTasks();
+            }
+            _dragTaskNode = null;
         }
 
         private void menuItemFileRecentItem_Click(object sender, System.EventArgs e) {
@@ -1750,7 +1766,7 @@ namespace ToDo
             // Set the working directory.
             statusBarPanelStatus.Text = "Loading file...";
             string currd = Directory.GetCurrentDirectory();
-            string sFolder = Path.GetDirectoryName(sFile);
+            string sFolder = Path.GetDirectoryName(Path.GetFullPath(sFile));
             // The current directory becomes the file's folder, so relative paths resolve against
             // it. It is only restored if the load succeeds.
             Directory.SetCurrentDirectory(sFolder);
@@ -1825,8 +1841,9 @@ namespace ToDo
                 Session.AutoSaveOnShutdown  = optionsDlg.AutoSaveOnShutdown;
                 Session.StartupLoadLast     = optionsDlg.StartupLoadLast;
                 // The option is in minutes and the timer is in milliseconds. For example, 5 gives
-                // 300000.
-                timerAutoSave.Interval      = Session.AutoSavePeriod * 60000;
+                // 300000. A period of 0 turns auto-save off, and the timer keeps its interval.
+                if( Session.AutoSavePeriod > 0 )
+                    timerAutoSave.Interval  = Session.AutoSavePeriod * 60000;
             }
         }
 
@@ -1990,6 +2007,7 @@ namespace ToDo
                         fy = printDocument_PrintTask(gfx, subNode, fx + font.Height, fy);
                     }
                 }
+                font.Dispose();
             }
             return fy;
         }
@@ -2022,6 +2040,7 @@ namespace ToDo
             e.Graphics.DrawLine(new Pen(Brushes.Gray, 1.0f), fx, fy, e.MarginBounds.Right, fy);
             fy              = e.MarginBounds.Top;
 
+            tmp.Dispose();
             printDocument_PrintTask(e.Graphics, Session.Document.Root, fx, fy);
             e.Graphics.DrawLine(new Pen(Brushes.Gray, 1.0f), e.MarginBounds.Left, e.MarginBounds.Bottom, e.MarginBounds.Right, e.MarginBounds.Bottom);
 

@@ -136,7 +136,7 @@ public class Options : Form
 		// 
 		this.numericUpDownPeriod.Location = new System.Drawing.Point(184, 48);
 		this.numericUpDownPeriod.Maximum = new decimal(1440);
-		this.numericUpDownPeriod.Minimum = new decimal(1);
+		this.numericUpDownPeriod.Minimum = new decimal(0);
 		this.numericUpDownPeriod.Name = "numericUpDownPeriod";
 		this.numericUpDownPeriod.Size = new System.Drawing.Size(56, 20);
 		this.numericUpDownPeriod.TabIndex = 2;

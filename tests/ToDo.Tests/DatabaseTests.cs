@@ -86,6 +86,11 @@ namespace ToDo.Tests
 			Assert.Equal( "Washer", read.Root.Nodes[1].Nodes[0].Text );
 			Assert.Equal( Task.ePriority.ASAP, ( (TaskNode)read.Root.Nodes[1] ).Priority );
 
+			// A write the server refuses (a name longer than its column) fails and stays modified.
+			paint.Name = new string( 'x', 300 );
+			Assert.False( doc.SaveDatabase() );
+			Assert.True( doc.Modified );
+
 			doc.Root.Nodes.Remove( tap );
 			doc.Deleted.Nodes.Add( tap );
 			paint.Name = "Paint walls";

@@ -62,6 +62,8 @@ namespace ToDo.Tests
 				return sOpened;
 			};
 			Assert.Equal( sGiven, start( new[] { sGiven } ) );
+			Directory.SetCurrentDirectory( Folder );
+			Assert.Equal( "given.todo", start( new[] { "given.todo" } ) );
 			Session.AddRecentFile( sLast );
 			Session.AutoSaveOnShutdown = false;
 			Assert.Equal( "", start( new string[0] ) );
@@ -122,6 +124,11 @@ namespace ToDo.Tests
 				TaskNode deleted = (TaskNode)m.Doc.Deleted.Nodes[0];
 				Assert.Equal( "Parent", deleted.Name );
 				Assert.Equal( "Child", Names( deleted ) );
+
+				// The root, current after New, stays.
+				m.Select( m.Doc.Root );
+				m.Click( "menuEditDeleteTask" );
+				Assert.Same( m.Doc.Root, m.Tree.Nodes[0] );
 			} );
 		}
 
@@ -188,8 +195,16 @@ namespace ToDo.Tests
 					m.Select( m.Doc.Root );
 					m.Add( s );
 				}
-				// Moving A takes it out at once, so C then stands where B stood.
+				// A move dropped off the tree, or below its tasks, puts A back.
 				TreeNode a = m.Doc.Root.Nodes[0], b = m.Doc.Root.Nodes[1];
+				foreach( string sTo in new[] { "5 5", m.At( m.Doc.Root.Nodes[2], 100 ) } )
+				{
+					m.Xdo( "mousemove " + m.At( a ) + " mousedown 1 sleep 0.3 mousemove_relative 8 0 sleep 0.3 mousemove " + sTo + " sleep 0.3 mousemove_relative 0 1 sleep 0.3 mouseup 1" );
+					Assert.Equal( "A,B,C", Names( m.Doc.Root ) );
+					Assert.Empty( m.Doc.Deleted.Nodes );
+				}
+
+				// Moving A takes it out at once, so C then stands where B stood.
 				m.Xdo( "mousemove " + m.At( a ) + " mousedown 1 sleep 0.3 mousemove_relative 8 0 sleep 0.3 mousemove " + m.At( b, 2 ) + " sleep 0.3 mousemove_relative 0 1 sleep 0.3 mouseup 1" );
 				Assert.Equal( "B,C", Names( m.Doc.Root ) );
 				Assert.Equal( "A", Names( m.Doc.Root.Nodes[1] ) );
@@ -474,11 +489,16 @@ namespace ToDo.Tests
 				m.Click( "menuEditOptions" );
 				Assert.Equal( 1, Session.AutoSavePeriod );
 
+				// A period of 0 turns auto-save off.
+				MainForm.Answer( DialogResult.OK, f => ( (Options)f ).AutoSavePeriod = 0 );
+				m.Click( "menuEditOptions" );
+				Assert.Equal( 0, Session.AutoSavePeriod );
+
 				MainForm.Answer( DialogResult.OK, f =>
 				{
 					Options options = (Options)f;
 					Assert.True( options.AutoSaveExtension );
-					Assert.Equal( 1, options.AutoSavePeriod );
+					Assert.Equal( 0, options.AutoSavePeriod );
 					options.AutoSaveExtension = false;
 					options.AutoSavePeriod = 5;
 					options.AutoSaveOnShutdown = false;
