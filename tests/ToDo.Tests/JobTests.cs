@@ -493,6 +493,7 @@ namespace ToDo.Tests
 				MainForm.Answer( DialogResult.OK, f => ( (Options)f ).AutoSavePeriod = 0 );
 				m.Click( "menuEditOptions" );
 				Assert.Equal( 0, Session.AutoSavePeriod );
+				Assert.Equal( 60000, m.Get<System.Timers.Timer>( "timerAutoSave" ).Interval );
 
 				MainForm.Answer( DialogResult.OK, f =>
 				{
