@@ -148,27 +148,27 @@ namespace ToDo
       Session._registry = new RegistryHelper(@"Britero Software Studio\ToDo");
       // A missing main-window X value is taken as the sign of a fresh registry, and every key the
       // getters read is written in one pass so that later casts to int never see null.
-      if (_registry.Key((@"FormMain\WindowPosition")).GetValue("X") == null)
+      if (_registry.Key(@"FormMain\WindowPosition").GetValue("X") == null)
       {
         // We must have a new registry, so populate with default keys
         _bBrandNewKeys = true;
 
         // We need to create positions of the various forms and window states
-        _registry.Key((@"FormMain\WindowPosition")).SetValue("X", 0);
-        _registry.Key((@"FormMain\WindowPosition")).SetValue("Y", 0);
-        _registry.Key((@"FormMain\WindowSize")).SetValue("Width", 0);
-        _registry.Key((@"FormMain\WindowSize")).SetValue("Height", 0);
-        _registry.Key((@"FormTaskDetails\WindowPosition")).SetValue("X", 0);
-        _registry.Key((@"FormTaskDetails\WindowPosition")).SetValue("Y", 0);
+        _registry.Key(@"FormMain\WindowPosition").SetValue("X", 0);
+        _registry.Key(@"FormMain\WindowPosition").SetValue("Y", 0);
+        _registry.Key(@"FormMain\WindowSize").SetValue("Width", 0);
+        _registry.Key(@"FormMain\WindowSize").SetValue("Height", 0);
+        _registry.Key(@"FormTaskDetails\WindowPosition").SetValue("X", 0);
+        _registry.Key(@"FormTaskDetails\WindowPosition").SetValue("Y", 0);
         // The task-details form gets a real default size while the main form starts at zero, so
         // callers of the main-form getters need to cope with a 0 by 0 size.
-        _registry.Key((@"FormTaskDetails\WindowSize")).SetValue("Width", 336);
-        _registry.Key((@"FormTaskDetails\WindowSize")).SetValue("Height", 378);
+        _registry.Key(@"FormTaskDetails\WindowSize").SetValue("Width", 336);
+        _registry.Key(@"FormTaskDetails\WindowSize").SetValue("Height", 378);
 
         // Create Most recently used list of documents
         for (int i = 0; i < Session.RecentFileListLength; i++)
         {
-          _registry.Key(@"RecentFileList").SetValue(string.Format((@"RecentFile{0}"), i), "");
+          _registry.Key(@"RecentFileList").SetValue(string.Format(@"RecentFile{0}", i), "");
         }
 
         // Settings, we need defaults adding
@@ -200,7 +200,7 @@ namespace ToDo
     {
       if (nEntry < RecentFileListLength)
       {
-        return (string)_registry.Key(@"RecentFileList").GetValue(string.Format((@"RecentFile{0}"), nEntry));
+        return (string)_registry.Key(@"RecentFileList").GetValue(string.Format(@"RecentFile{0}", nEntry));
       }
       return null;
     }
@@ -220,7 +220,7 @@ namespace ToDo
           for (int j = i + 1; j < RecentFileListLength; j++)
           {
             sKeyValue = GetRecentFile(j);
-            _registry.Key(@"RecentFileList").SetValue(string.Format((@"RecentFile{0}"), i), sKeyValue);
+            _registry.Key(@"RecentFileList").SetValue(string.Format(@"RecentFile{0}", i), sKeyValue);
             i++;
           }
         }
@@ -230,9 +230,9 @@ namespace ToDo
       for (int i = 8; i >= 0; i--)
       {
         sKeyValue = GetRecentFile(i);
-        _registry.Key(@"RecentFileList").SetValue(string.Format((@"RecentFile{0}"), i + 1), sKeyValue);
+        _registry.Key(@"RecentFileList").SetValue(string.Format(@"RecentFile{0}", i + 1), sKeyValue);
       }
-      _registry.Key(@"RecentFileList").SetValue(string.Format((@"RecentFile{0}"), 0), sFile);
+      _registry.Key(@"RecentFileList").SetValue(string.Format(@"RecentFile{0}", 0), sFile);
     }
     /// <summary>
     /// The window state parameter is not stored, which matches GetFormMainWindowState always
@@ -240,23 +240,23 @@ namespace ToDo
     /// </summary>
     public static void SetFormMainWindow(Point xy, Size size, FormWindowState state)
     {
-      _registry.Key((@"FormMain\WindowPosition")).SetValue("X", xy.X);
-      _registry.Key((@"FormMain\WindowPosition")).SetValue("Y", xy.Y);
-      _registry.Key((@"FormMain\WindowSize")).SetValue("Width", size.Width);
-      _registry.Key((@"FormMain\WindowSize")).SetValue("Height", size.Height);
+      _registry.Key(@"FormMain\WindowPosition").SetValue("X", xy.X);
+      _registry.Key(@"FormMain\WindowPosition").SetValue("Y", xy.Y);
+      _registry.Key(@"FormMain\WindowSize").SetValue("Width", size.Width);
+      _registry.Key(@"FormMain\WindowSize").SetValue("Height", size.Height);
     }
     public static Point GetFormMainWindowPosition()
     {
       return new Point(
-        (int)_registry.Key((@"FormMain\WindowPosition")).GetValue("X"),
-        (int)_registry.Key((@"FormMain\WindowPosition")).GetValue("Y")
+        (int)_registry.Key(@"FormMain\WindowPosition").GetValue("X"),
+        (int)_registry.Key(@"FormMain\WindowPosition").GetValue("Y")
       );
     }
     public static Size GetFormMainWindowSize()
     {
       return new Size(
-        (int)_registry.Key((@"FormMain\WindowSize")).GetValue("Width"),
-        (int)_registry.Key((@"FormMain\WindowSize")).GetValue("Height")
+        (int)_registry.Key(@"FormMain\WindowSize").GetValue("Width"),
+        (int)_registry.Key(@"FormMain\WindowSize").GetValue("Height")
       );
     }
     public static FormWindowState GetFormMainWindowState()
@@ -265,23 +265,23 @@ namespace ToDo
     }
     public static void SetFormTaskDetailsWindow(Point xy, Size size)
     {
-      _registry.Key((@"FormTaskDetails\WindowPosition")).SetValue("X", xy.X);
-      _registry.Key((@"FormTaskDetails\WindowPosition")).SetValue("Y", xy.Y);
-      _registry.Key((@"FormTaskDetails\WindowSize")).SetValue("Width", size.Width);
-      _registry.Key((@"FormTaskDetails\WindowSize")).SetValue("Height", size.Height);
+      _registry.Key(@"FormTaskDetails\WindowPosition").SetValue("X", xy.X);
+      _registry.Key(@"FormTaskDetails\WindowPosition").SetValue("Y", xy.Y);
+      _registry.Key(@"FormTaskDetails\WindowSize").SetValue("Width", size.Width);
+      _registry.Key(@"FormTaskDetails\WindowSize").SetValue("Height", size.Height);
     }
     public static Point GetFormTaskDetailsWindowPosition()
     {
       return new Point(
-        (int)_registry.Key((@"FormTaskDetails\WindowPosition")).GetValue("X"),
-        (int)_registry.Key((@"FormTaskDetails\WindowPosition")).GetValue("Y")
+        (int)_registry.Key(@"FormTaskDetails\WindowPosition").GetValue("X"),
+        (int)_registry.Key(@"FormTaskDetails\WindowPosition").GetValue("Y")
       );
     }
     public static Size GetFormTaskDetailsWindowSize()
     {
       return new Size(
-          (int)_registry.Key((@"FormTaskDetails\WindowSize")).GetValue("Width"),
-          (int)_registry.Key((@"FormTaskDetails\WindowSize")).GetValue("Height")
+          (int)_registry.Key(@"FormTaskDetails\WindowSize").GetValue("Width"),
+          (int)_registry.Key(@"FormTaskDetails\WindowSize").GetValue("Height")
       );
     }
 
@@ -412,8 +412,7 @@ namespace ToDo
       }
       set
       {
-        bool bVal = value;
-        Progress = bVal ? 100 : 0;
+        Progress = value ? 100 : 0;
       }
     }
     public int ID
@@ -524,8 +523,7 @@ namespace ToDo
       }
       set
       {
-        DateTime dt = value;
-        TimeSpan ts = dt - this.Start;
+        TimeSpan ts = value - this.Start;
         // A locked task ignores this write through Duration, so End is unchanged.
         Duration = (int)ts.TotalDays;
       }
@@ -895,8 +893,8 @@ namespace ToDo
     {
       if (sLine != null)
       {
-        char[] ampersand = { ',' };
-        string[] split = sLine.Split(ampersand);
+        char[] comma = { ',' };
+        string[] split = sLine.Split(comma);
         // Writes go straight to BaseTask, bypassing the node setters, so Modified is not set; a
         // locked task ignores these writes.
         BaseTask.Progress = 0;
