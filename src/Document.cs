@@ -142,12 +142,9 @@ public class Document
 		if( task.Modified == true )
 			return true;
 
-		bool	b = false;
-
 		foreach( TaskNode cur in task.Nodes )
 		{
-			b = IsModified( cur );
-			if( b )
+			if( IsModified( cur ) )
 				return true;
 		}
 
@@ -272,8 +269,8 @@ public class Document
 						switch( xml.NodeType )
 						{
 							case XmlNodeType.Element:
-								string	name			= (xml.Name).ToLower();
-								if( name == ("TODO").ToLower() )
+								string	name			= xml.Name.ToLower();
+								if( name == "todo" )
 									version			= xml.GetAttribute( "version" );
 								else if( Task.IsToken( xml.Name ) )								
 								{
