@@ -30,7 +30,7 @@ public class DatabaseConnection : Form
 	private System.Windows.Forms.Label label5;
 	private System.Windows.Forms.Button buttonOK;
 	private System.Windows.Forms.Button buttonCancel;
-	private System.Windows.Forms.CheckBox checkBox1;
+	private System.Windows.Forms.CheckBox checkBoxCompression;
 	private System.Windows.Forms.TextBox textBoxPort;
 	private System.Windows.Forms.Label label6;
 
@@ -154,11 +154,11 @@ public class DatabaseConnection : Form
 		// This is the same check box that sets OPTION in Connection.
 		get
 		{
-			return checkBox1.Checked;
+			return checkBoxCompression.Checked;
 		}
 		set
 		{
-			checkBox1.Checked = value;
+			checkBoxCompression.Checked = value;
 		}
 	}
 
@@ -178,7 +178,7 @@ public class DatabaseConnection : Form
 			return String.Format( s, "{MySQL ODBC 3.51 Driver}", textBoxServer.Text, 
 				                     textBoxPort.Text, textBoxDatabase.Text,
 									 textBoxUser.Text, textBoxPassword.Text, 
-									 checkBox1.Checked ? 2048 : 0 );
+									 checkBoxCompression.Checked ? 2048 : 0 );
 		}
 	}
 
@@ -202,7 +202,7 @@ public class DatabaseConnection : Form
 		this.label5 = new System.Windows.Forms.Label();
 		this.buttonOK = new System.Windows.Forms.Button();
 		this.buttonCancel = new System.Windows.Forms.Button();
-		this.checkBox1 = new System.Windows.Forms.CheckBox();
+		this.checkBoxCompression = new System.Windows.Forms.CheckBox();
 		this.textBoxPort = new System.Windows.Forms.TextBox();
 		this.label6 = new System.Windows.Forms.Label();
 		this.SuspendLayout();
@@ -306,15 +306,15 @@ public class DatabaseConnection : Form
 		this.buttonCancel.TabIndex = 11;
 		this.buttonCancel.Text = "Cancel";
 		// 
-		// checkBox1
+		// checkBoxCompression
 		// 
-		this.checkBox1.Location = new System.Drawing.Point(16, 144);
-		this.checkBox1.Name = "checkBox1";
-		this.checkBox1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-		this.checkBox1.Size = new System.Drawing.Size(168, 24);
-		this.checkBox1.TabIndex = 12;
-		this.checkBox1.Text = "Enable Compression";
-		this.checkBox1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+		this.checkBoxCompression.Location = new System.Drawing.Point(16, 144);
+		this.checkBoxCompression.Name = "checkBoxCompression";
+		this.checkBoxCompression.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+		this.checkBoxCompression.Size = new System.Drawing.Size(168, 24);
+		this.checkBoxCompression.TabIndex = 12;
+		this.checkBoxCompression.Text = "Enable Compression";
+		this.checkBoxCompression.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 		// 
 		// textBoxPort
 		// 
@@ -339,7 +339,7 @@ public class DatabaseConnection : Form
 		this.ClientSize = new System.Drawing.Size(378, 223);
 		this.Controls.Add(this.label6);
 		this.Controls.Add(this.textBoxPort);
-		this.Controls.Add(this.checkBox1);
+		this.Controls.Add(this.checkBoxCompression);
 		this.Controls.Add(this.buttonCancel);
 		this.Controls.Add(this.buttonOK);
 		this.Controls.Add(this.label5);

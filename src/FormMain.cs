@@ -540,14 +540,14 @@ namespace ToDo
             this.menuItemContextCut.Enabled = false;
             this.menuItemContextCut.Index = 4;
             this.menuItemContextCut.Text = "Cut";
-            this.menuItemContextCut.Click += new System.EventHandler(this.menuItem1ContextCut_Click);
+            this.menuItemContextCut.Click += new System.EventHandler(this.menuItemContextCut_Click);
             // 
             // menuItemContextPaste
             // 
             this.menuItemContextPaste.Enabled = false;
             this.menuItemContextPaste.Index = 5;
             this.menuItemContextPaste.Text = "Paste";
-            this.menuItemContextPaste.Click += new System.EventHandler(this.menuItem1ContextPaste_Click);
+            this.menuItemContextPaste.Click += new System.EventHandler(this.menuItemContextPaste_Click);
             // 
             // menuItem17
             // 
@@ -729,7 +729,7 @@ namespace ToDo
             // 
             this.menuDatabaseConnection.Index = 0;
             this.menuDatabaseConnection.Text = "Connection";
-            this.menuDatabaseConnection.Click += new System.EventHandler(this.menuFileConnect_Click);
+            this.menuDatabaseConnection.Click += new System.EventHandler(this.menuDatabaseConnection_Click);
             // 
             // menuItem10
             // 
@@ -1159,7 +1159,7 @@ namespace ToDo
             _currentTaskNode      = selectedNode;
             // This is the percentage of direct subtasks completed. For example, 3 of 4 gives 75%,
             // and a task with no subtasks shows 0%.
-            float fPercentComplete = _currentTaskNode.SubTaskCount > 0 ? ((float)_currentTaskNode.NumberCompleted / (float)_currentTaskNode.SubTaskCount * 100.0f) : 0.0f;
+            float fPercentComplete = _currentTaskNode.SubTaskCount > 0 ? ((float)_currentTaskNode.NumberCompleted / _currentTaskNode.SubTaskCount * 100.0f) : 0.0f;
             statusBarPanelCurrentTasks.Text = string.Format("{0} / {1} ({2}%)", _currentTaskNode.NumberCompleted, _currentTaskNode.SubTaskCount, fPercentComplete.ToString("f0"));
 
             TransferTaskDetails(true);
@@ -1522,11 +1522,11 @@ namespace ToDo
             PerformCopy();
         }
 
-        private void menuItem1ContextCut_Click(object sender, System.EventArgs e) {
+        private void menuItemContextCut_Click(object sender, System.EventArgs e) {
             PerformCut();
         }
 
-        private void menuItem1ContextPaste_Click(object sender, System.EventArgs e) {
+        private void menuItemContextPaste_Click(object sender, System.EventArgs e) {
             PasteClipboardTask();
         }
 
@@ -1642,7 +1642,7 @@ namespace ToDo
         private void UpdateRecentFileList() {
             menuItemFileRecentItems.MenuItems.Clear();
             // Up to 10 recent files are listed. Empty slots are skipped.
-            for(int i = 0 ; i < 10 ; i++ ){
+            for(int i = 0 ; i < Session.RecentFileListLength ; i++ ){
                 string sFilename = Session.GetRecentFile(i);
                 if( sFilename != null && sFilename.Length > 0 ) {
                     EventHandler eventHandler = new EventHandler(this.menuItemFileRecentItem_Click);
@@ -1650,7 +1650,7 @@ namespace ToDo
                     menuItemFileRecentItems.MenuItems.Add(i, menuItem);
                 }
             }
-            menuItemFileRecentItems.Enabled = menuItemFileRecentItems.MenuItems.Count > 0 ? true : false;
+            menuItemFileRecentItems.Enabled = menuItemFileRecentItems.MenuItems.Count > 0;
         }
 
         private void tvTaskExplorer_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e) {
@@ -1673,11 +1673,11 @@ namespace ToDo
         }
 
         private void UpdateContextMenuTaskPriority() {
-            menuItemContextPriorityNone.Checked     = _currentTaskNode.Priority == Task.ePriority.None    ? true : false;
-            menuItemContextPriorityLow.Checked      = _currentTaskNode.Priority == Task.ePriority.Low     ? true : false;
-            menuItemContextPriorityNormal.Checked   = _currentTaskNode.Priority == Task.ePriority.Medium  ? true : false;
-            menuItemContextPriorityHigh.Checked     = _currentTaskNode.Priority == Task.ePriority.High    ? true : false;
-            menuItemContextPriorityASAP.Checked     = _currentTaskNode.Priority == Task.ePriority.ASAP    ? true : false;
+            menuItemContextPriorityNone.Checked     = _currentTaskNode.Priority == Task.ePriority.None;
+            menuItemContextPriorityLow.Checked      = _currentTaskNode.Priority == Task.ePriority.Low;
+            menuItemContextPriorityNormal.Checked   = _currentTaskNode.Priority == Task.ePriority.Medium;
+            menuItemContextPriorityHigh.Checked     = _currentTaskNode.Priority == Task.ePriority.High;
+            menuItemContextPriorityASAP.Checked     = _currentTaskNode.Priority == Task.ePriority.ASAP;
         }
 
         private void menuItemContextPriorityNone_Click(object sender, System.EventArgs e) {
@@ -1735,7 +1735,7 @@ namespace ToDo
             this.Text += Session.Document.Filename;
         }
 
-        private void menuFileConnect_Click(object sender, System.EventArgs e) {
+        private void menuDatabaseConnection_Click(object sender, System.EventArgs e) {
             DatabaseConnection databaseDialog = new DatabaseConnection();
             if( databaseDialog.ShowDialog(this) == DialogResult.OK ) {
                 Session.ConnectionString = databaseDialog.Connection;
@@ -2175,7 +2175,7 @@ namespace ToDo
         }
 
         private void UpdateStatusTotalTasks() {
-            float fPercentComplete = Session.Document.Root.SubTaskCount > 0 ? ((float)Session.Document.Root.NumberCompleted / (float)Session.Document.Root.SubTaskCount * 100.0f) : 0.0f;
+            float fPercentComplete = Session.Document.Root.SubTaskCount > 0 ? ((float)Session.Document.Root.NumberCompleted / Session.Document.Root.SubTaskCount * 100.0f) : 0.0f;
             statusBarPanelTotalTasks.Text = string.Format("{0} / {1} ({2}%)", Session.Document.Root.NumberCompleted, Session.Document.Root.SubTaskCount, fPercentComplete.ToString("f0"));
         }
 
